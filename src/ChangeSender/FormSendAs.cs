@@ -365,6 +365,54 @@ namespace ChangeSender
             catch { };
         }
 
+        /// <summary>
+        /// Stores the chosen profile's address as "Send as" on the compose window's mail and, with
+        /// auto-select signatures on, puts in the profile's signature. The selections that
+        /// Fill_Listbox makes run through here too.
+        /// </summary>
+        private void cbSendas_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            _Application outlookAppObj = base.OutlookAppObj as _Application;
+            bool noSelection = outlookAppObj == null || this.cbSendas.SelectedItem == null;
+            if (noSelection)
+            {
+                return;
+            }
+            AddinModule addinModule = (ADXAddinModule.CurrentInstance as AddinModule);
+            cMailprofile chosen = null;
+            foreach (cMailprofile mailprofile in addinModule.Settings.Profiles)
+            {
+                if (mailprofile.combined_string() == this.cbSendas.SelectedItem.ToString())
+                {
+                    chosen = mailprofile;
+                    break;
+                }
+            }
+            Microsoft.Office.Interop.Outlook.Inspector inspector = outlookAppObj.ActiveInspector();
+            bool noActive = inspector == null && outlookAppObj.Inspectors.Count > 0;
+            if (noActive)
+            {
+                inspector = outlookAppObj.Inspectors.Item(1);
+            }
+            bool isMail = chosen != null && inspector != null && inspector.CurrentItem is MailItem;
+            if (isMail)
+            {
+                MailItem mailItem = inspector.CurrentItem as MailItem;
+                if (mailItem.UserProperties.Find("Send as", OlUserPropertyType.olText) == null)
+                {
+                    mailItem.UserProperties.Add("Send as", OlUserPropertyType.olText, true, OlUserPropertyType.olText);
+                }
+                mailItem.UserProperties.Item("Send as").Value = chosen.emailaddress;
+                SuppressUserPropertyPrinting(mailItem, mailItem.UserProperties.Item("Send as"));
+                this.log("send as " + chosen.emailaddress);
+                bool withSignature = addinModule.Settings.autoselect_signatures && chosen.signature != null && chosen.signature != "";
+                if (withSignature)
+                {
+                    this.InsertSignature_by_pressing_Word_buttons(chosen.signature, inspector);
+                }
+            }
+        }
+
         public void Select_signature_by_number(int signum)
         {
             // Only the upper bound is checked. A negative signum is passed through to

@@ -273,6 +273,31 @@ namespace ChangeSender
             }
         }
 
+        /// <summary>
+        /// Stores the chosen profile's address as "Send as" on the inline reply. The inline reply
+        /// has no inspector, so no signature is put in.
+        /// </summary>
+        private void cbSendas_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            Outlook._Application APP = OutlookAppObj as Outlook._Application;
+            if (APP == null || cbSendas.SelectedItem == null || APP.ActiveExplorer() == null)
+            {
+                return;
+            }
+
+            cMailprofile chosen = (ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles.Cast<cMailprofile>().FirstOrDefault(p => p.combined_string() == cbSendas.SelectedItem.ToString());
+            Outlook.MailItem mi = APP.ActiveExplorer().ActiveInlineResponse as Outlook.MailItem;
+            if (chosen != null && mi != null)
+            {
+                if (mi.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText) == null)
+                {
+                    mi.UserProperties.Add("Send as", Outlook.OlUserPropertyType.olText, true, Outlook.OlUserPropertyType.olText);
+                }
+                mi.UserProperties.Item("Send as").Value = chosen.emailaddress;
+                log("send as " + chosen.emailaddress);
+            }
+        }
+
         private bool InsertSignature_by_pressing_Word_buttons(string name, Outlook.Inspector Inspector)
         {
             try

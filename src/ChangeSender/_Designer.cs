@@ -230,7 +230,7 @@ namespace ChangeSender {
 
         #region Disable this AddIn (Default for standard version)
         // activated via config-page: just put "DisableAddInForNewUsers.cfg" to the AddIn-Folder
-        string[] DisableFilename = new string[] { Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase) + @"\" + cSettings.EnableDisableFilename };
+        string[] DisableFilename = new string[] { Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath) + @"\" + cSettings.EnableDisableFilename };
         string _prefix = "file:\\";
         if (DisableFilename[0].IndexOf(_prefix) == 0) {
           DisableFilename[0] = DisableFilename[0].Substring(_prefix.Length);
@@ -330,7 +330,7 @@ namespace ChangeSender {
         if (files.Length > 0) {
           foreach (string file_entry in files) {
             if (file_entry.Contains("@")) {
-              own_emailaddress = file_entry.Substring(0, file_entry.IndexOf(".cfg"));
+              own_emailaddress = Path.GetFileNameWithoutExtension(file_entry).ToLower();
               while (own_emailaddress.IndexOf("\\") > 0) {
                 own_emailaddress = own_emailaddress.Substring(own_emailaddress.IndexOf("\\") + 1).ToLower();
               }
