@@ -12,10 +12,12 @@ static class Program
         listener.Prefixes.Add("http://127.0.0.1:" + (args.Length > 0 ? args[0] : "8731") + "/");
         listener.Start();
         Console.WriteLine("licence server stand-in listening on " + string.Join(" ", listener.Prefixes));
+        Console.Out.Flush();
         while (true)
         {
             HttpListenerContext c = listener.GetContext();
             Console.WriteLine("refused: " + c.Request.Url.AbsolutePath);
+            Console.Out.Flush();
             byte[] answer = Encoding.ASCII.GetBytes("REFUSED\n");
             c.Response.StatusCode = 403;
             c.Response.OutputStream.Write(answer, 0, answer.Length);

@@ -268,6 +268,8 @@ namespace OutlookStandIn
                     nodes.Add(new TreeNode(folder.Name) { Tag = folder });
                 }
                 tree.ExpandAll();
+                MAPIFolder chosen = null;
+                tree.AfterSelect += (s, e) => chosen = (MAPIFolder)e.Node.Tag;
                 Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 36 };
                 Button ok = Windows.Button("OK", new Point(130, 6), delegate { });
                 ok.DialogResult = DialogResult.OK;
@@ -277,8 +279,7 @@ namespace OutlookStandIn
                 f.Controls.AddRange(new Control[] { tree, buttons });
                 f.AcceptButton = ok;
                 f.CancelButton = cancel;
-                if (f.ShowDialog() != DialogResult.OK || tree.SelectedNode == null) return null;
-                return (MAPIFolder)tree.SelectedNode.Tag;
+                return f.ShowDialog() == DialogResult.OK ? chosen : null;
             }
         }
     }
