@@ -91,6 +91,25 @@ namespace ChangeSender.Tests
         }
 
         [Fact]
+        public void ProfileEditor_WithoutOutlookSignatures_DisablesTheSignatureChoice()
+        {
+            using (Session s = new Session())
+            {
+                bool listEnabled = true, choiceEnabled = true;
+                cMailprofile profile = new cMailprofile { decorative_name = "Sales", emailaddress = "sales@example.com", signature = "Sales" };
+                Ui.Run(() => Assert.True(profile.Edit(true, true, true)), f =>
+                {
+                    listEnabled = Ui.Find<ComboBox>(f, "cbSignatures").Enabled;
+                    choiceEnabled = Ui.Find<CheckBox>(f, "cbDoChangeSignature").Enabled;
+                    return Ui.Later(f, () => Ui.Click(f, "btnOK"));
+                });
+                Assert.False(listEnabled);
+                Assert.False(choiceEnabled);
+                Assert.Equal("", profile.signature);
+            }
+        }
+
+        [Fact]
         public void EnterLicence_AsksForACode_AndTheLicenceServerStandInRefusesIt()
         {
             int port;

@@ -94,6 +94,7 @@ namespace ChangeSender.Tests
             AppData = Path.Combine(Path.GetTempPath(), "cs-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(AppData);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", AppData);
             Registry.CurrentUser.DeleteSubKeyTree(@"Software\SeldenixCSC", false);
         }
 
