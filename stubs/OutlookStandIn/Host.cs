@@ -37,16 +37,12 @@ namespace Microsoft.Office.Interop.Outlook
 
         public InspectorWindow NewMail() { return Open(new MailItem()); }
 
-        internal void Closed(Inspector i)
+        /// <summary>An Inspector's or Explorer's window closed.</summary>
+        internal void Closed(object window)
         {
-            inspectors.list.Remove(i);
-            if (ActiveWindow == i) ActiveWindow = explorers.LastOrDefault();
-        }
-
-        internal void Closed(Explorer e)
-        {
-            explorers.Remove(e);
-            if (ActiveWindow == e) ActiveWindow = explorers.LastOrDefault();
+            inspectors.list.Remove(window as Inspector);
+            explorers.Remove(window as Explorer);
+            if (ActiveWindow == window) ActiveWindow = explorers.LastOrDefault();
         }
 
         public static MailItem Reply(MailItem original)

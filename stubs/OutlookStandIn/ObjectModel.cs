@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using OutlookStandIn;
 
 namespace Microsoft.Office.Interop.Outlook
@@ -258,7 +257,6 @@ namespace Microsoft.Office.Interop.Outlook
     {
         public object CurrentItem { get; internal set; }
         public Microsoft.Office.Core.CommandBars CommandBars { get; private set; }
-        internal Form window;
 
         internal Inspector(object item)
         {

@@ -11,9 +11,35 @@ using Application = Microsoft.Office.Interop.Outlook.Application;
 
 namespace OutlookStandIn
 {
-    public class ExplorerWindow : Form
+    /// <summary>What the main window and the inspector share: activation, Ctrl+digit, closing.</summary>
+    public class OutlookWindow : Form
     {
-        readonly Application app;
+        protected readonly Application app;
+        readonly object window;
+
+        protected OutlookWindow(Application app, object window)
+        {
+            this.app = app;
+            this.window = window;
+        }
+
+        protected override void OnActivated(EventArgs e) { app.ActiveWindow = window; base.OnActivated(e); }
+
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            app.ActiveWindow = window;
+            return app.Addins.PressShortcut(keyData) || base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            app.Closed(window);
+            base.OnFormClosed(e);
+        }
+    }
+
+    public class ExplorerWindow : OutlookWindow
+    {
         public readonly Explorer Explorer;
         readonly TreeView tree = new TreeView { Dock = DockStyle.Left, Width = 170, HideSelection = false };
         readonly ListView list = new ListView { Dock = DockStyle.Left, Width = 380, View = View.Details, FullRowSelect = true, HideSelection = false, MultiSelect = false };
@@ -24,9 +50,8 @@ namespace OutlookStandIn
         readonly TextBox inlineBody = new TextBox { Location = new Point(4, 58), Size = new Size(446, 104), Multiline = true, ScrollBars = ScrollBars.Vertical };
         readonly TextBox reader = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical };
 
-        public ExplorerWindow(Application app, Explorer explorer)
+        public ExplorerWindow(Application app, Explorer explorer) : base(app, explorer)
         {
-            this.app = app;
             Explorer = explorer;
             Text = "Outlook (stand-in)";
             Size = new Size(1100, 650);
@@ -143,34 +168,23 @@ namespace OutlookStandIn
 
         public void Options() { using (OptionsDialog d = new OptionsDialog(app)) d.ShowDialog(this); }
 
-        protected override void OnActivated(EventArgs e) { app.ActiveWindow = Explorer; base.OnActivated(e); }
-
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
-        {
-            app.ActiveWindow = Explorer;
-            return app.Addins.PressShortcut(keyData) || base.ProcessCmdKey(ref msg, keyData);
-        }
-
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             Items.Changed -= OnItemsChanged;
-            app.Closed(Explorer);
             base.OnFormClosed(e);
         }
     }
 
-    public class InspectorWindow : Form
+    public class InspectorWindow : OutlookWindow
     {
-        readonly Application app;
         public readonly Inspector Inspector;
         readonly MailItem item;
         readonly TextBox to = new TextBox { Location = new Point(70, 4), Width = 500 };
         readonly TextBox subject = new TextBox { Location = new Point(70, 30), Width = 500 };
         readonly TextBox body = new TextBox { Dock = DockStyle.Fill, Multiline = true, ScrollBars = ScrollBars.Vertical };
 
-        public InspectorWindow(Application app, Inspector inspector)
+        public InspectorWindow(Application app, Inspector inspector) : base(app, inspector)
         {
-            this.app = app;
             Inspector = inspector;
             item = (MailItem)inspector.CurrentItem;
             Text = (item.Subject == "" ? "Untitled" : item.Subject) + (item.Sent ? " - Message" : " - Message (compose)");
@@ -191,7 +205,6 @@ namespace OutlookStandIn
             ribbon.Controls.AddRange(app.Addins.RibbonGroups(item.Sent ? ADXRibbons.msrOutlookMailRead : ADXRibbons.msrOutlookMailCompose, inspector).ToArray());
             Panel panes = Windows.PaneHost();
             Controls.AddRange(new Control[] { body, fields, panes, ribbon });
-            inspector.window = this;
             app.Addins.CreateForms(inspector, panes);
         }
 
@@ -207,18 +220,9 @@ namespace OutlookStandIn
             return true;
         }
 
-        protected override void OnActivated(EventArgs e) { app.ActiveWindow = Inspector; base.OnActivated(e); }
-
-        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
-        {
-            app.ActiveWindow = Inspector;
-            return app.Addins.PressShortcut(keyData) || base.ProcessCmdKey(ref msg, keyData);
-        }
-
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             item.BodyChanged -= OnBodyChanged;
-            app.Closed(Inspector);
             base.OnFormClosed(e);
         }
     }
@@ -242,15 +246,8 @@ namespace OutlookStandIn
                 tabs.TabPages.Add(tab);
                 tabs.SelectedTab = tab;
             }
-            Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 36 };
-            Button ok = Windows.Button("OK", new Point(370, 6), delegate { });
-            ok.DialogResult = DialogResult.OK;
-            Button cancel = Windows.Button("Cancel", new Point(455, 6), delegate { });
-            cancel.DialogResult = DialogResult.Cancel;
-            buttons.Controls.AddRange(new Control[] { ok, cancel });
-            Controls.AddRange(new Control[] { tabs, buttons });
-            AcceptButton = ok;
-            CancelButton = cancel;
+            Controls.Add(tabs);
+            Windows.OkCancel(this, 370);
         }
     }
 
@@ -270,15 +267,8 @@ namespace OutlookStandIn
                 tree.ExpandAll();
                 MAPIFolder chosen = null;
                 tree.AfterSelect += (s, e) => chosen = (MAPIFolder)e.Node.Tag;
-                Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 36 };
-                Button ok = Windows.Button("OK", new Point(130, 6), delegate { });
-                ok.DialogResult = DialogResult.OK;
-                Button cancel = Windows.Button("Cancel", new Point(215, 6), delegate { });
-                cancel.DialogResult = DialogResult.Cancel;
-                buttons.Controls.AddRange(new Control[] { ok, cancel });
-                f.Controls.AddRange(new Control[] { tree, buttons });
-                f.AcceptButton = ok;
-                f.CancelButton = cancel;
+                f.Controls.Add(tree);
+                Windows.OkCancel(f, 130);
                 return f.ShowDialog() == DialogResult.OK ? chosen : null;
             }
         }
@@ -291,6 +281,20 @@ namespace OutlookStandIn
             Button b = new Button { Text = text, Location = location, AutoSize = true, Name = "btn" + text.Replace(" ", "") };
             b.Click += click;
             return b;
+        }
+
+        /// <summary>OK and Cancel at the bottom of a dialog, from x on.</summary>
+        internal static void OkCancel(Form f, int x)
+        {
+            Panel buttons = new Panel { Dock = DockStyle.Bottom, Height = 36 };
+            Button ok = Button("OK", new Point(x, 6), delegate { });
+            ok.DialogResult = DialogResult.OK;
+            Button cancel = Button("Cancel", new Point(x + 85, 6), delegate { });
+            cancel.DialogResult = DialogResult.Cancel;
+            buttons.Controls.AddRange(new Control[] { ok, cancel });
+            f.Controls.Add(buttons);
+            f.AcceptButton = ok;
+            f.CancelButton = cancel;
         }
 
         /// <summary>The strip on top of a window that holds the add-ins' panes; as high as the visible ones.</summary>
