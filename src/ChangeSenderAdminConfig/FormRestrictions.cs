@@ -7,8 +7,9 @@ namespace ConfigChangeSender
 {
     /// <summary>
     /// Lets the administrator set what a config restricts: whether users may add and remove
-    /// profiles, the default address, and the fixed senders for replies and for new mail (the
-    /// first entry, empty, for the automatic choice). OK writes them into currentconfig.
+    /// profiles, the default address (one of the profiles), and the fixed senders for replies and
+    /// for new mail (the first entry, empty, for the automatic choice). OK writes them into
+    /// currentconfig.
     /// </summary>
     public class FormRestrictions : Form
     {
@@ -33,35 +34,36 @@ namespace ConfigChangeSender
         private void FormRestrictions_Load(object sender, EventArgs e)
         {
             cbAllowProfileEdit.Checked = currentconfig.allowProfileEdit;
-            Fill(cbDefaultEmail, currentconfig.default_email);
-            Fill(cbFixedSender, currentconfig.fixedSender);
-            Fill(cbFixedSenderNewEmail, currentconfig.fixedSenderNewEmail);
+            Fill(cbDefaultEmail, currentconfig.default_email, false);
+            Fill(cbFixedSender, currentconfig.fixedSender, true);
+            Fill(cbFixedSenderNewEmail, currentconfig.fixedSenderNewEmail, true);
         }
 
-        // Entry 0 is "(automatic)", standing for "", then the profiles' addresses.
-        private void Fill(ComboBox combo, string address)
+        // The profiles' addresses, after "(automatic)", standing for "", where automatic is set.
+        // The given address is selected, else the first entry.
+        private void Fill(ComboBox combo, string address, bool automatic)
         {
             combo.Items.Clear();
-            combo.Items.Add("(automatic)");
-            combo.SelectedIndex = 0;
+            if (automatic) combo.Items.Add("(automatic)");
             foreach (cMailprofile p in currentconfig.Mailprofiles)
             {
                 int index = combo.Items.Add(p.emailaddress);
                 if (p.emailaddress == address) combo.SelectedIndex = index;
             }
+            if (combo.SelectedIndex < 0 && combo.Items.Count > 0) combo.SelectedIndex = 0;
         }
 
-        private static string Address(ComboBox combo)
+        private static string Address(ComboBox combo, bool automatic)
         {
-            return combo.SelectedIndex > 0 ? combo.SelectedItem.ToString() : "";
+            return combo.SelectedIndex >= (automatic ? 1 : 0) ? combo.SelectedItem.ToString() : "";
         }
 
         private void btnOK_Click(object sender, EventArgs e)
         {
             currentconfig.allowProfileEdit = cbAllowProfileEdit.Checked;
-            currentconfig.default_email = Address(cbDefaultEmail);
-            currentconfig.fixedSender = Address(cbFixedSender);
-            currentconfig.fixedSenderNewEmail = Address(cbFixedSenderNewEmail);
+            currentconfig.default_email = Address(cbDefaultEmail, false);
+            currentconfig.fixedSender = Address(cbFixedSender, true);
+            currentconfig.fixedSenderNewEmail = Address(cbFixedSenderNewEmail, true);
         }
 
         protected override void Dispose(bool disposing)

@@ -107,10 +107,16 @@ namespace ChangeSender.Tests
         public void Edit_OkWritesTheRestrictions_CancelChangesNothing()
         {
             cChangeSenderAdminConfig config = Config();
+            config.default_email = "";
             bool ok = false, cancelled = true;
+            string defaults = null, firstPreselected = null, secondPreselected = null;
             Ui.Run(() => { ok = config.Edit(); cancelled = config.Edit(); },
                 f =>
                 {
+                    ComboBox cbDefaultEmail = Ui.Find<ComboBox>(f, "cbDefaultEmail");
+                    defaults = string.Join(",", cbDefaultEmail.Items.Cast<object>());
+                    firstPreselected = cbDefaultEmail.SelectedItem as string;
+                    cbDefaultEmail.SelectedIndex = 1;
                     Ui.Find<CheckBox>(f, "cbAllowProfileEdit").Checked = true;
                     Ui.Find<ComboBox>(f, "cbFixedSender").SelectedIndex = 0;
                     Ui.Find<ComboBox>(f, "cbFixedSenderNewEmail").SelectedIndex = 2;
@@ -118,15 +124,20 @@ namespace ChangeSender.Tests
                 },
                 f =>
                 {
-                    Ui.Find<ComboBox>(f, "cbDefaultEmail").SelectedIndex = 0;
+                    ComboBox cbDefaultEmail = Ui.Find<ComboBox>(f, "cbDefaultEmail");
+                    secondPreselected = cbDefaultEmail.SelectedItem as string;
+                    cbDefaultEmail.SelectedIndex = 0;
                     return Ui.Later(f, () => Ui.Click(f, "btnCancel"));
                 });
             Assert.True(ok);
             Assert.False(cancelled);
+            Assert.Equal("sales@example.com,support@example.com", defaults);
+            Assert.Equal("sales@example.com", firstPreselected);
+            Assert.Equal("support@example.com", secondPreselected);
             Assert.True(config.allowProfileEdit);
             Assert.Equal("", config.fixedSender);
             Assert.Equal("support@example.com", config.fixedSenderNewEmail);
-            Assert.Equal("sales@example.com", config.default_email);
+            Assert.Equal("support@example.com", config.default_email);
         }
     }
 }

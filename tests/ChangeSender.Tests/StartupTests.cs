@@ -61,7 +61,7 @@ namespace ChangeSender.Tests
                     config.Mailprofiles.Add(new cMailprofile { decorative_name = "Billing", emailaddress = "billing@example.com" });
                     Assert.True(config.Edit());
                     config.Export_to_Cfg(cfg);
-                }, f => { Ui.Find<ComboBox>(f, "cbDefaultEmail").SelectedIndex = 2; return Ui.Later(f, () => Ui.Click(f, "btnOK")); });
+                }, f => { Ui.Find<ComboBox>(f, "cbDefaultEmail").SelectedIndex = 1; return Ui.Later(f, () => Ui.Click(f, "btnOK")); });
 
                 s.Start(Ui.Ok, f => Ui.Later(f, () => Ui.Click(f, "btnImport")), f =>
                 {
