@@ -8,23 +8,42 @@ namespace ChangeSender
   /// </summary>
   public class TrialExpiredForm : Form
   {
+    private Label label1;
+    private Button btnOK;
+
     public TrialExpiredForm()
     {
-      Text = "ChangeSender";
-      FormBorderStyle = FormBorderStyle.FixedDialog;
-      StartPosition = FormStartPosition.CenterScreen;
-      ClientSize = new Size(400, 110);
-      Label label1 = new Label();
-      label1.Location = new Point(12, 12);
-      label1.Size = new Size(376, 50);
-      label1.Text = "Your ChangeSender trial period or licence is no longer valid. Please enter a licence code in the ChangeSender configuration.";
-      Button btnOK = new Button();
-      btnOK.Text = "OK";
-      btnOK.DialogResult = DialogResult.OK;
-      btnOK.Location = new Point(313, 75);
-      Controls.Add(label1);
-      Controls.Add(btnOK);
-      AcceptButton = btnOK;
+      InitializeComponent();
+    }
+
+    private void InitializeComponent()
+    {
+      this.label1 = new Label();
+      this.btnOK = new Button();
+      this.SuspendLayout();
+      // 
+      // label1
+      // 
+      this.label1.Location = new Point(12, 12);
+      this.label1.Size = new Size(376, 50);
+      this.label1.Text = "Your ChangeSender trial period or licence is no longer valid. Please enter a licence code in the ChangeSender configuration.";
+      // 
+      // btnOK
+      // 
+      this.btnOK.Text = "OK";
+      this.btnOK.DialogResult = DialogResult.OK;
+      this.btnOK.Location = new Point(313, 75);
+      // 
+      // TrialExpiredForm
+      // 
+      this.AcceptButton = this.btnOK;
+      this.ClientSize = new Size(400, 110);
+      this.Controls.Add(this.label1);
+      this.Controls.Add(this.btnOK);
+      this.FormBorderStyle = FormBorderStyle.FixedDialog;
+      this.StartPosition = FormStartPosition.CenterScreen;
+      this.Text = "ChangeSender";
+      this.ResumeLayout(false);
     }
   }
 }
