@@ -285,7 +285,15 @@ namespace ChangeSender
                 return;
             }
 
-            cMailprofile chosen = (ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles.Cast<cMailprofile>().FirstOrDefault(p => p.combined_string() == cbSendas.SelectedItem.ToString());
+            cMailprofile chosen = null;
+            foreach (cMailprofile profile in (ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles)
+            {
+                if (profile.combined_string() == cbSendas.SelectedItem.ToString())
+                {
+                    chosen = profile;
+                    break;
+                }
+            }
             Outlook.MailItem mi = APP.ActiveExplorer().ActiveInlineResponse as Outlook.MailItem;
             if (chosen != null && mi != null)
             {
