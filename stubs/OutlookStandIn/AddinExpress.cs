@@ -48,7 +48,6 @@ namespace AddinExpress.MSO
     public interface IRibbonControl
     {
         string Id { get; }
-        object Context { get; }
     }
 
     public class ADXAddinModule : Component
@@ -193,9 +192,8 @@ namespace AddinExpress.MSO
     {
         public ADXRibbonButton(IContainer container) { container.Add(this); }
         public Color ImageTransparentColor { get; set; }
-        public object Context { get; internal set; }
         public event ADXRibbonOnAction_EventHandler OnClick;
-        internal void RaiseClick(object context) { Context = context; if (OnClick != null) OnClick(this, this, false); }
+        internal void RaiseClick() { if (OnClick != null) OnClick(this, this, false); }
     }
 
     /// <summary>A page the add-in adds to Outlook's Options dialog.</summary>

@@ -60,7 +60,6 @@ namespace Microsoft.Office.Interop.Outlook
         {
             if (!Addins.Events.All(a => a.RaiseItemSend(m))) return false;
             m.Sent = true;
-            m.SentOn = DateTime.Now;
             if (m.Parent != null) m.Parent.Items.Remove(m);
             ns.GetDefaultFolder(OlDefaultFolders.olFolderSentMail).Items.Add(m);
             return true;

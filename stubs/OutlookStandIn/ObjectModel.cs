@@ -185,7 +185,6 @@ namespace Microsoft.Office.Interop.Outlook
         public string SenderName { get; set; }
         public string SenderEmailAddress { get; set; }
         public bool Sent { get; set; }
-        public DateTime SentOn { get; set; }
         public string MessageClass { get { return "IPM.Note"; } }
         public MAPIFolder Parent { get; internal set; }
         public UserProperties UserProperties { get; } = new UserProperties();

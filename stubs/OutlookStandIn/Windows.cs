@@ -80,7 +80,7 @@ namespace OutlookStandIn
                 Windows.Button("Open", Point.Empty, delegate { OpenSelected(); }),
                 Windows.Button("New window", Point.Empty, delegate { app.OpenExplorer(); }),
                 Windows.Button("Options", Point.Empty, delegate { Options(); }) });
-            toolbar.Controls.AddRange(app.Addins.RibbonGroups(ADXRibbons.msrOutlookExplorer, explorer).ToArray());
+            toolbar.Controls.AddRange(app.Addins.RibbonGroups(ADXRibbons.msrOutlookExplorer).ToArray());
             MenuStrip menu = new MenuStrip();
             app.Addins.AddMenus(menu);
 
@@ -202,7 +202,7 @@ namespace OutlookStandIn
             item.BodyChanged += OnBodyChanged;
 
             FlowLayoutPanel ribbon = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            ribbon.Controls.AddRange(app.Addins.RibbonGroups(item.Sent ? ADXRibbons.msrOutlookMailRead : ADXRibbons.msrOutlookMailCompose, inspector).ToArray());
+            ribbon.Controls.AddRange(app.Addins.RibbonGroups(item.Sent ? ADXRibbons.msrOutlookMailRead : ADXRibbons.msrOutlookMailCompose).ToArray());
             Panel panes = Windows.PaneHost();
             Controls.AddRange(new Control[] { body, fields, panes, ribbon });
             app.Addins.CreateForms(inspector, panes);
