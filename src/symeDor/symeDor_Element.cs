@@ -147,8 +147,8 @@ namespace symeDor
                     if (next != '<')
                         value += next.ToString();
                 } while (next != '<');
-                value.Replace("\r", "");
-                value.Replace("\n", "");
+                value = value.Replace("\r", "");
+                value = value.Replace("\n", "");
                 value = value.Trim();
 
                 tagname = "";

@@ -55,7 +55,7 @@ namespace symeDor
                             txt += ch.ToString();
                     } while (ch != '>');
                     txt = txt.Trim();
-                    if (txt.Substring(0, 4) != "?xml")
+                    if (!txt.StartsWith("?xml"))
                         break;
                 }
             }
@@ -65,7 +65,7 @@ namespace symeDor
 
         private void Write_to_TextWriter(System.IO.TextWriter outfile)
         {
-            outfile.WriteLine("<?xml version = \"1.0\" encoding = \"ISO-8859-1\" standalone = \"yes\" ?>");
+            outfile.WriteLine("<?xml version = \"1.0\" encoding = \"UTF-8\" standalone = \"yes\" ?>");
             RootElement.Write_to_file(outfile, 0);
             outfile.Close();
         }

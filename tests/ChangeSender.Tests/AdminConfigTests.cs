@@ -52,6 +52,10 @@ namespace ChangeSender.Tests
             Assert.Empty(changed.Mailprofiles);
             Assert.Equal("", changed.fixedSender);
             Assert.False(new cChangeSenderAdminConfig().Import_from_Cfg(FileName("missing.cfg")));
+
+            symeDor.symeDor_File shortRoot = new symeDor.symeDor_File();
+            Assert.True(shortRoot.Read_from_string("<cs><ID>X</ID></cs>"));
+            Assert.Equal("X", shortRoot.RootElement["ID"].tostring());
         }
 
         [Fact]
