@@ -130,7 +130,7 @@ namespace ChangeSenderAdminConfig
                         string infostr_lower = tstr.ToLower();
                         string tag = "changesender";
                         if (infostr_lower.IndexOf("<" + tag + ">") >= 0 && infostr_lower.IndexOf("</" + tag + ">") > 0)
-                            tstr = tstr.Substring(0, infostr_lower.IndexOf("<" + tag + ">")) + tstr.Substring(infostr_lower.IndexOf("</" + tag + ">") + 2 + tag.Length);
+                            tstr = tstr.Substring(0, infostr_lower.IndexOf("<" + tag + ">")) + tstr.Substring(infostr_lower.IndexOf("</" + tag + ">") + 3 + tag.Length);
 
                         user.Properties["info"].Value = tstr;
                         user.CommitChanges();
@@ -232,7 +232,7 @@ namespace ChangeSenderAdminConfig
                         string tstr = infostr.ToLower();
                         string tag = "changesender";
                         if (tstr.IndexOf("<" + tag + ">") >= 0 && tstr.IndexOf("</" + tag + ">") > 0)
-                            infostr = infostr.Substring(0, tstr.IndexOf("<" + tag + ">")) + infostr.Substring(tstr.IndexOf("</" + tag + ">") + 2 + tag.Length);
+                            infostr = infostr.Substring(0, tstr.IndexOf("<" + tag + ">")) + infostr.Substring(tstr.IndexOf("</" + tag + ">") + 3 + tag.Length);
 
                         infostr += configstr;
                         user.Properties["info"].Value = infostr;
@@ -303,10 +303,10 @@ namespace ChangeSenderAdminConfig
             int version = xmlgetint(pstr, "version", 1);
             if (version == 1)
             {
-                int depreciated_Choices = xmlgetint(pstr, "Choices", 1);
+                depreciated_Choices = xmlgetint(pstr, "Choices", 1);
                 string fixedSenderName = xmlgetstring(pstr, "fixedSenderName", "");
                 string fixedSenderEmail = xmlgetstring(pstr, "fixedSenderEmail", "");
-                xmlgetbool(pstr, "allowNameEdit", true);
+                depreciated_allowNameEdit = xmlgetbool(pstr, "allowNameEdit", true);
 
                 if (depreciated_Choices >= 2)
                 {
@@ -376,6 +376,7 @@ namespace ChangeSenderAdminConfig
                 if (file_version == 1)
                 {
                     int Choices = config_file.GetValue("config", "choices", 1);
+                    depreciated_Choices = Choices;
                     allowProfileEdit = (Choices == 0);
                     depreciated_allowNameEdit = config_file.GetValue("config", "allowNameEdit", false);
                     default_email = config_file.GetValue("config", "default_email", "");

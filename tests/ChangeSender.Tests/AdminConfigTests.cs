@@ -84,6 +84,15 @@ namespace ChangeSender.Tests
             Assert.Equal("sales@example.com", imported.default_email);
             Assert.Equal(new[] { "sales@example.com", "info@example.com" }, imported.Mailprofiles.Cast<cMailprofile>().Select(p => p.emailaddress));
             Assert.True(((cMailprofile)imported.Mailprofiles[0]).from_AD);
+
+            expected.depreciated_Choices = 1;
+            file.SetValue("config", "choices", 1);
+            file.SetValue("config", "validationcode", expected.calc_validationcode(1).ToString());
+            file.Write_to_file(FileName("v1.cfg"));
+            cChangeSenderAdminConfig restricted = new cChangeSenderAdminConfig();
+            Assert.True(restricted.Import_from_Cfg(FileName("v1.cfg")));
+            Assert.False(restricted.allowProfileEdit);
+            Assert.Equal(2, restricted.Mailprofiles.Count);
         }
 
         [Fact]
