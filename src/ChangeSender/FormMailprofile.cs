@@ -22,8 +22,8 @@ namespace ChangeSender
         public bool allow_name_edit;
         public bool allow_signature_edit;
         /// <summary>
-        /// These hold the entry and store IDs of the folder picked in this session, or stay empty
-        /// until one is picked. OK copies them into the profile.
+        /// These hold the entry and store IDs of the profile's folder, or of the one picked in this
+        /// session. OK copies them into the profile.
         /// </summary>
         public String sent_items_folder_ID;
         public String sent_items_folder_store_ID;
@@ -82,6 +82,8 @@ namespace ChangeSender
             if (this.cbSendFolder.Checked)
             {
                 this.tbSentFolderName.Text = this.profile.sent_items_folder;
+                this.sent_items_folder_ID = this.profile.sent_items_folder_ID;
+                this.sent_items_folder_store_ID = this.profile.sent_items_folder_store_ID;
             }
             else
             {
@@ -97,7 +99,7 @@ namespace ChangeSender
             else
             {
                 string[] array = Signature_Utilities.SignatureList();
-                // A null list disables both signature controls, so OK then stores an empty
+                // A null list disables both signature controls, so OK then keeps the profile's
                 // signature.
                 if (array == null)
                 {
@@ -142,7 +144,7 @@ namespace ChangeSender
             {
                 this.profile.signature = this.cbSignatures.SelectedItem.ToString();
             }
-            else
+            else if (this.cbDoChangeSignature.Enabled)
             {
                 this.profile.signature = "";
             }

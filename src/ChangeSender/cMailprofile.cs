@@ -34,21 +34,23 @@ namespace ChangeSender
     /// </summary>
     public bool Edit (bool allow_address_edit, bool allow_name_edit, bool allow_signature_edit, Outlook._Application OutlookApp)
     {
-      FormMailprofile form_mailprofile = new FormMailprofile();
-      form_mailprofile.profile = this;
-      form_mailprofile.allow_address_edit = allow_address_edit;
-      form_mailprofile.allow_name_edit = allow_name_edit;
-      form_mailprofile.allow_signature_edit = allow_signature_edit;
-      form_mailprofile.app = OutlookApp;
-      if (form_mailprofile.ShowDialog() == DialogResult.OK)
+      using (FormMailprofile form_mailprofile = new FormMailprofile())
       {
-        this.decorative_name = form_mailprofile.profile.decorative_name;
-        this.emailaddress = form_mailprofile.profile.emailaddress;
-        this.display_in_options = form_mailprofile.profile.display_in_options;
-        this.signature = form_mailprofile.profile.signature;
-        return true;
+        form_mailprofile.profile = this;
+        form_mailprofile.allow_address_edit = allow_address_edit;
+        form_mailprofile.allow_name_edit = allow_name_edit;
+        form_mailprofile.allow_signature_edit = allow_signature_edit;
+        form_mailprofile.app = OutlookApp;
+        if (form_mailprofile.ShowDialog() == DialogResult.OK)
+        {
+          this.decorative_name = form_mailprofile.profile.decorative_name;
+          this.emailaddress = form_mailprofile.profile.emailaddress;
+          this.display_in_options = form_mailprofile.profile.display_in_options;
+          this.signature = form_mailprofile.profile.signature;
+          return true;
+        }
+        return false; 
       }
-      return false; 
     }
 
     /// <summary>

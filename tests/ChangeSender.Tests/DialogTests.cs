@@ -57,7 +57,14 @@ namespace ChangeSender.Tests
                 string name = null, address = null;
                 string[] signatures = null;
                 Ui.Run(() => Ui.Click(s.Main, "ribbonConfigure"),
-                    f => Ui.Later(f, () => { Ui.Click(f, "bEdit"); Ui.Click(f, "bAdd"); Ui.Click(f, "btnOK"); }),
+                    f => Ui.Later(f, () =>
+                    {
+                        Ui.Click(f, "bEdit");
+                        Ui.Click(f, "bAdd");
+                        Ui.Find<ListBox>(f, "cbProfiles").SelectedIndex = 0;
+                        Ui.Click(f, "bEdit");
+                        Ui.Click(f, "btnOK");
+                    }),
                     f =>
                     {
                         name = Ui.Find<TextBox>(f, "tbName").Text;
@@ -78,8 +85,9 @@ namespace ChangeSender.Tests
                         Ui.Find<TextBox>(f, "tbEmail").Text = "sales@example.com";
                         return Ui.Later(f, () => Ui.Click(f, "btnOK"));
                     },
-                    Ui.Ok);
-                Assert.Equal(new[] { "FormConfiguration", "FormMailprofile", "Form", "FormMailprofile", "FormEmailAlreadyExists" }, Ui.Seen);
+                    Ui.Ok,
+                    f => Ui.Later(f, () => Ui.Click(f, "btnOK")));
+                Assert.Equal(new[] { "FormConfiguration", "FormMailprofile", "Form", "FormMailprofile", "FormEmailAlreadyExists", "FormMailprofile" }, Ui.Seen);
                 Assert.Equal("Sales", name);
                 Assert.Equal("sales@example.com", address);
                 Assert.Equal(new[] { "Sales", "Support" }, signatures);
@@ -91,7 +99,7 @@ namespace ChangeSender.Tests
         }
 
         [Fact]
-        public void ProfileEditor_WithoutOutlookSignatures_DisablesTheSignatureChoice()
+        public void ProfileEditor_WithoutOutlookSignatures_DisablesTheSignatureChoice_AndOkKeepsTheSignature()
         {
             using (Session s = new Session())
             {
@@ -105,7 +113,7 @@ namespace ChangeSender.Tests
                 });
                 Assert.False(listEnabled);
                 Assert.False(choiceEnabled);
-                Assert.Equal("", profile.signature);
+                Assert.Equal("Sales", profile.signature);
             }
         }
 
