@@ -601,11 +601,12 @@ namespace ChangeSender
                         try
                         {
                             if (value != IntPtr.Zero) System.Runtime.InteropServices.Marshal.FreeHGlobal(value); log("SetHeader5");
-                            if (propertyValueBuffer != IntPtr.Zero) System.Runtime.InteropServices.Marshal.DestroyStructure(propertyValueBuffer, typeof(SPropValue)); log("SetHeader6");
+                            if (propertyValueBuffer != IntPtr.Zero) { System.Runtime.InteropServices.Marshal.DestroyStructure(propertyValueBuffer, typeof(SPropValue)); System.Runtime.InteropServices.Marshal.FreeHGlobal(propertyValueBuffer); } log("SetHeader6");
                             if (olongs != IntPtr.Zero) if (IntPtr.Size == 8) MAPI.MAPIFreeBuffer64(olongs); else MAPI.MAPIFreeBuffer(olongs); log("SetHeader7");
-                            if (guid != IntPtr.Zero) System.Runtime.InteropServices.Marshal.DestroyStructure(guid, typeof(System.Guid)); log("SetHeader8");
+                            if (props != IntPtr.Zero) if (IntPtr.Size == 8) MAPI.MAPIFreeBuffer64(props); else MAPI.MAPIFreeBuffer(props);
+                            if (guid != IntPtr.Zero) { System.Runtime.InteropServices.Marshal.DestroyStructure(guid, typeof(System.Guid)); System.Runtime.InteropServices.Marshal.FreeHGlobal(guid); } log("SetHeader8");
                             if (name != IntPtr.Zero) System.Runtime.InteropServices.Marshal.FreeHGlobal(name); log("SetHeader9");
-                            if (propertyNameBuffer != IntPtr.Zero) System.Runtime.InteropServices.Marshal.DestroyStructure(propertyNameBuffer, typeof(MAPINAMEID));
+                            if (propertyNameBuffer != IntPtr.Zero) { System.Runtime.InteropServices.Marshal.DestroyStructure(propertyNameBuffer, typeof(MAPINAMEID)); System.Runtime.InteropServices.Marshal.FreeHGlobal(propertyNameBuffer); }
                         }
                         catch (Exception exception4) { log("and problem in finally too: "); log(exception4.ToString()); }
                     }
@@ -701,10 +702,7 @@ namespace ChangeSender
                                 {
                                     foreach (cMailprofile o in AddinModule.CurrentInstance.Settings.Profiles)
                                     {
-                                        // Compares the stored address unchanged against a
-                                        // lowercased value, so only profiles stored in lower case
-                                        // can match here and in the recipient check below.
-                                        if (o.emailaddress == xsender.ToLower())
+                                        if (o.emailaddress.ToLower() == xsender.ToLower())
                                         {
                                             found = true;
                                             if (m.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText) == null) m.UserProperties.Add("Send as", Outlook.OlUserPropertyType.olText, true, Outlook.OlUserPropertyType.olText);
@@ -723,7 +721,7 @@ namespace ChangeSender
                                         {
                                             foreach (cMailprofile o in AddinModule.CurrentInstance.Settings.Profiles)
                                             {
-                                                if (o.emailaddress == origrecip.ToLower())
+                                                if (o.emailaddress.ToLower() == origrecip.ToLower())
                                                 {
                                                     found = true;
                                                     if (m.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText) == null) m.UserProperties.Add("Send as", Outlook.OlUserPropertyType.olText, true, Outlook.OlUserPropertyType.olText);
@@ -881,7 +879,7 @@ namespace ChangeSender
             {
                 Outlook._MailItem m = itemObject as Outlook._MailItem;
                 Settings.LoadSettings(false);
-                adxOlFormsCollectionItem1.Enabled = !Settings.Hide_Addin;
+                adxOlFormsCollectionItem3.Enabled = !Settings.Hide_Addin;
                 if (!m.Sent)
                 {
                     // Stays "" when no rule matched, and Fill_Listbox receives that empty value.
@@ -943,7 +941,7 @@ namespace ChangeSender
                             {
                                 foreach (cMailprofile o in AddinModule.CurrentInstance.Settings.Profiles)
                                 {
-                                    if (o.emailaddress == xsender.ToLower())
+                                    if (o.emailaddress.ToLower() == xsender.ToLower())
                                     {
                                         found = true;
                                         if (m.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText) == null) m.UserProperties.Add("Send as", Outlook.OlUserPropertyType.olText, true, Outlook.OlUserPropertyType.olText);
@@ -960,7 +958,7 @@ namespace ChangeSender
                                     {
                                         foreach (cMailprofile o in AddinModule.CurrentInstance.Settings.Profiles)
                                         {
-                                            if (o.emailaddress == origrecip.ToLower())
+                                            if (o.emailaddress.ToLower() == origrecip.ToLower())
                                             {
                                                 found = true;
                                                 if (m.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText) == null) m.UserProperties.Add("Send as", Outlook.OlUserPropertyType.olText, true, Outlook.OlUserPropertyType.olText);
@@ -983,7 +981,7 @@ namespace ChangeSender
                     for (int itmI = 0; itmI < adxOlFormsCollectionItem3.FormInstanceCount; itmI++)
                     {
                         itmF = adxOlFormsCollectionItem3.FormInstances(itmI);
-                        if (itmF != null && !Settings.Disable_Addin && License.Is_valid())
+                        if (itmF != null && !Settings.Disable_Addin && !Settings.Hide_Addin && License.Is_valid())
                         {
                             itmF.Visible = true;
                             itmF.Height =42;

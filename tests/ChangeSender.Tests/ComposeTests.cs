@@ -168,6 +168,10 @@ namespace ChangeSender.Tests
                     Assert.True(pane.Visible);
                     s.App.OpenExplorer();
                     Assert.False(pane.Visible);
+
+                    s.Settings.Hide_Addin = true;
+                    s.Main.ReplyInline();
+                    Assert.False(pane.Visible);
                 });
             }
         }
