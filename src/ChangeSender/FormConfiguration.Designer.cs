@@ -67,11 +67,11 @@ namespace ChangeSender
 			cMailprofile newprofile = new cMailprofile();
 			if (newprofile.Edit(true,true,true, app))
 			{
-				newprofile.emailaddress.Normalize();
+				newprofile.emailaddress = newprofile.emailaddress.Normalize();
 				bool profileexists = false;
 				foreach (Object o in Mailprofiles)
 				{
-					if (((cMailprofile)o).emailaddress == newprofile.emailaddress)
+					if (((cMailprofile)o).emailaddress.ToLower() == newprofile.emailaddress.ToLower())
 					{
 						profileexists = true;
 						break;
@@ -81,6 +81,7 @@ namespace ChangeSender
 				{
 					FormEmailAlreadyExists f = new FormEmailAlreadyExists();
 					f.ShowDialog();
+					f.Dispose();
 				}
 				else
 				{
@@ -161,7 +162,7 @@ namespace ChangeSender
 				((AddinModule)AddinModule.CurrentInstance).Settings.Admin_allowProfileEdit = adminconfig.allowProfileEdit;
 				((AddinModule)AddinModule.CurrentInstance).Settings.Admin_default_email = adminconfig.default_email;
 				((AddinModule)AddinModule.CurrentInstance).Settings.Admin_fixedSender = adminconfig.fixedSender;
-				((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.Clear();
+				((AddinModule)AddinModule.CurrentInstance).Settings.Admin_fixedSenderNewEmail = adminconfig.fixedSenderNewEmail;
 				((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.Clear();
 				foreach (cMailprofile tr in adminconfig.Mailprofiles)
 				{
@@ -201,7 +202,7 @@ namespace ChangeSender
 					{
 						((AddinModule)AddinModule.CurrentInstance).Settings.fixedSender = cbFixedSender.SelectedItem.ToString();
 					}
-					else
+					else if (Mailprofiles.Count > 0)
 					{
 						((AddinModule)AddinModule.CurrentInstance).Settings.fixedSender = ((cMailprofile)Mailprofiles[0]).ToString();
 					}
@@ -210,7 +211,7 @@ namespace ChangeSender
 				{
 					((AddinModule)AddinModule.CurrentInstance).Settings.fixedSenderNewEmail = cbFixedSenderNewEmail.SelectedItem.ToString();
 				}
-				else
+				else if (Mailprofiles.Count > 0)
 				{
 					((AddinModule)AddinModule.CurrentInstance).Settings.fixedSenderNewEmail = ((cMailprofile)Mailprofiles[0]).ToString();
 				}

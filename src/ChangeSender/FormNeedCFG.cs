@@ -43,6 +43,7 @@ namespace ChangeSender
                     Close();
                 }
             }
+            ofd.Dispose();
         }
 
         private void btnCancel_Click(object sender, EventArgs e)

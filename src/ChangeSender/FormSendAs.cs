@@ -470,10 +470,13 @@ namespace ChangeSender
             bool noApp = outlookAppObj == null;
             if (!noApp)
             {
-                new FormConfiguration
+                using (FormConfiguration formConfiguration = new FormConfiguration
                 {
                     app = outlookAppObj
-                }.ShowDialog();
+                })
+                {
+                    formConfiguration.ShowDialog();
+                }
                 Microsoft.Office.Interop.Outlook.Inspector inspector = outlookAppObj.ActiveInspector();
                 bool noActive = inspector == null && outlookAppObj.Inspectors.Count > 0;
                 if (noActive)
@@ -510,6 +513,9 @@ namespace ChangeSender
                                     if (found)
                                     {
                                         mail_from = userProperty.Value.ToString();
+                                    }
+                                    if (mail_from == "ChangeSender.cMailprofile"){
+                                        mail_from = "";
                                     }
                                     // The list is rebuilt from the value stored on the message.
                                     // The same value is then written back, creating the "Send as"

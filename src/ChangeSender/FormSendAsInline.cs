@@ -388,11 +388,16 @@ namespace ChangeSender
                         rsa = up.Value.ToString();
                     }
 
+                    if (rsa == "ChangeSender.cMailprofile")
+                    {
+                        rsa = "";
+                    }
+
                     Fill_Listbox(rsa);
 
                     // Stores rsa back to the mail as the value it was read with, or as an empty
-                    // string when the property was absent. The property is created first if
-                    // missing, and the true argument adds it to the folder fields.
+                    // string when the property was absent or held the type name. The property is
+                    // created first if missing, and the true argument adds it to the folder fields.
                     up = mi.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText);
                     if (up == null)
                     {

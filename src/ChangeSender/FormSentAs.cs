@@ -25,6 +25,7 @@ namespace ChangeSender
         /// </summary>
         private void FormSentAs_Load(object sender, EventArgs e)
         {
+            Height = 0;
             // prevent crashes on Outlook exit
             Outlook._Application APP = OutlookAppObj as Outlook._Application;
             if (APP == null)

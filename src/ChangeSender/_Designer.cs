@@ -298,6 +298,7 @@ namespace ChangeSender {
       if (!this.Warned_user_about_server_component && !this.Hide_Addin) {
         WelcomeForm fw = new WelcomeForm();
         fw.ShowDialog();
+        fw.Dispose();
         this.Warned_user_about_server_component = true;
       }
       if (this.fixedSenderNewEmail == null || this.fixedSenderNewEmail == "") {
@@ -317,7 +318,7 @@ namespace ChangeSender {
         // We have a profile - we are done.
         return;
       }
-      if (this.own_emailaddress == "") {
+      if (this.own_emailaddress == null || this.own_emailaddress == "") {
         own_emailaddress = Admin_default_email;
       }
       // new for admins: search for global configuration
@@ -495,6 +496,7 @@ namespace ChangeSender {
     {
       FormConfiguration f = new FormConfiguration();
       f.ShowDialog();
+      f.Dispose();
     }
 
     private void btnAbout_Click(object sender, EventArgs e) {
