@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using AddinExpress.MSO;
 using Outlook = Microsoft.Office.Interop.Outlook;
-using Office = Microsoft.Office.Interop.Outlook;
 
 namespace ChangeSender
 {
@@ -19,16 +18,16 @@ namespace ChangeSender
       if ((ADXAddinModule.CurrentInstance as AddinModule).License.Is_valid() == false) { return; }
       (ADXAddinModule.CurrentInstance as AddinModule).License.Maybe_warn_about_5_days_trial_left();
 
-      if (item is Office.MailItem)
+      if (item is Outlook.MailItem)
       {
         (ADXAddinModule.CurrentInstance as AddinModule).log("SentAsFolder.ItemAdd");
-        Office.MailItem mi_old = item as Office.MailItem;
-        Office.UserProperty propSentAs = null;
+        Outlook.MailItem mi_old = item as Outlook.MailItem;
+        Outlook.UserProperty propSentAs = null;
         // Find can throw. A failure counts as having no "Send as" property, and such mail is not
         // moved.
         try
         {
-          propSentAs = mi_old.UserProperties.Find("Send as", Office.OlUserPropertyType.olText);
+          propSentAs = mi_old.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText);
         }
         catch
         {
@@ -65,7 +64,7 @@ namespace ChangeSender
               try
               {
                 (ADXAddinModule.CurrentInstance as AddinModule).log("Moving email to folder " + sent_items_folder_ID + "/" + sent_items_folder_store_ID);
-                Office.MAPIFolder folder = (ADXAddinModule.CurrentInstance as AddinModule).OutlookApp.Session.GetFolderFromID(sent_items_folder_ID, sent_items_folder_store_ID);
+                Outlook.MAPIFolder folder = (ADXAddinModule.CurrentInstance as AddinModule).OutlookApp.Session.GetFolderFromID(sent_items_folder_ID, sent_items_folder_store_ID);
                 mi_old.Move(folder);
               }
               catch (Exception ex)
