@@ -57,7 +57,7 @@ namespace ChangeSender
 			{
 				return;
 			}
-			((cMailprofile)Mailprofiles[selectedindex]).Edit(false,((AddinModule)AddinModule.CurrentInstance).Settings.Admin_allowProfileEdit,true, app);
+			((cMailprofile)Mailprofiles[selectedindex]).Edit(false,AddinModule.CurrentInstance.Settings.Admin_allowProfileEdit,true, app);
 			Fill_Listbox();
 			this.cbProfiles.Refresh();
 		}
@@ -149,7 +149,7 @@ namespace ChangeSender
 			openFileDialog1.Filter = "cfg files (*.cfg)|*.cfg";
 			openFileDialog1.FilterIndex = 2;
 			openFileDialog1.RestoreDirectory = true;
-			openFileDialog1.FileName = ((AddinModule)AddinModule.CurrentInstance).Settings.Admin_default_email + ".cfg";
+			openFileDialog1.FileName = AddinModule.CurrentInstance.Settings.Admin_default_email + ".cfg";
 
 			if(openFileDialog1.ShowDialog() == DialogResult.OK)
 			{
@@ -159,15 +159,15 @@ namespace ChangeSender
 					this.Close();
 					return;
 				}
-				((AddinModule)AddinModule.CurrentInstance).Settings.Admin_allowProfileEdit = adminconfig.allowProfileEdit;
-				((AddinModule)AddinModule.CurrentInstance).Settings.Admin_default_email = adminconfig.default_email;
-				((AddinModule)AddinModule.CurrentInstance).Settings.Admin_fixedSender = adminconfig.fixedSender;
-				((AddinModule)AddinModule.CurrentInstance).Settings.Admin_fixedSenderNewEmail = adminconfig.fixedSenderNewEmail;
-				((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.Clear();
+				AddinModule.CurrentInstance.Settings.Admin_allowProfileEdit = adminconfig.allowProfileEdit;
+				AddinModule.CurrentInstance.Settings.Admin_default_email = adminconfig.default_email;
+				AddinModule.CurrentInstance.Settings.Admin_fixedSender = adminconfig.fixedSender;
+				AddinModule.CurrentInstance.Settings.Admin_fixedSenderNewEmail = adminconfig.fixedSenderNewEmail;
+				AddinModule.CurrentInstance.Settings.Profiles.Clear();
 				foreach (cMailprofile tr in adminconfig.Mailprofiles)
 				{
 					bool exists = false;
-					foreach (cMailprofile tr2 in ((AddinModule)AddinModule.CurrentInstance).Settings.Profiles)
+					foreach (cMailprofile tr2 in AddinModule.CurrentInstance.Settings.Profiles)
 					{
 						if (tr.emailaddress.ToLower()  == tr2.emailaddress.ToLower() )
 						{
@@ -177,12 +177,12 @@ namespace ChangeSender
 					}
 					if (!exists)
 					{
-						((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.Add(tr);
+						AddinModule.CurrentInstance.Settings.Profiles.Add(tr);
 					}
 				}
-				((AddinModule)AddinModule.CurrentInstance).Settings.own_emailaddress = adminconfig.default_email;
+				AddinModule.CurrentInstance.Settings.own_emailaddress = adminconfig.default_email;
 				((AddinModule)AddinModule.CurrentInstance).Settings.Disable_Addin = ! ((AddinModule)AddinModule.CurrentInstance).License.Is_valid();
-				adminconfig.Export_to_Cfg(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + ((AddinModule)AddinModule.CurrentInstance).Settings.own_emailaddress.ToLower () + ".cfg");
+				adminconfig.Export_to_Cfg(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + AddinModule.CurrentInstance.Settings.own_emailaddress.ToLower () + ".cfg");
 				FormConfiguration_Load(sender, e);
 			}		
 		}
@@ -191,36 +191,36 @@ namespace ChangeSender
 		{
 			try
 			{
-				((AddinModule)AddinModule.CurrentInstance).Settings.Hide_Addin = this.bDisableAddin.Checked;
+				AddinModule.CurrentInstance.Settings.Hide_Addin = this.bDisableAddin.Checked;
 				if (rbAutoOrFixedAddress.Checked)
 				{
-					((AddinModule)AddinModule.CurrentInstance).Settings.fixedSender = "";
+					AddinModule.CurrentInstance.Settings.fixedSender = "";
 				}
 				else
 				{
 					if (cbFixedSender.SelectedItem != null)
 					{
-						((AddinModule)AddinModule.CurrentInstance).Settings.fixedSender = cbFixedSender.SelectedItem.ToString();
+						AddinModule.CurrentInstance.Settings.fixedSender = cbFixedSender.SelectedItem.ToString();
 					}
 					else if (Mailprofiles.Count > 0)
 					{
-						((AddinModule)AddinModule.CurrentInstance).Settings.fixedSender = ((cMailprofile)Mailprofiles[0]).ToString();
+						AddinModule.CurrentInstance.Settings.fixedSender = ((cMailprofile)Mailprofiles[0]).ToString();
 					}
 				}
 				if (cbFixedSenderNewEmail.SelectedItem != null)
 				{
-					((AddinModule)AddinModule.CurrentInstance).Settings.fixedSenderNewEmail = cbFixedSenderNewEmail.SelectedItem.ToString();
+					AddinModule.CurrentInstance.Settings.fixedSenderNewEmail = cbFixedSenderNewEmail.SelectedItem.ToString();
 				}
 				else if (Mailprofiles.Count > 0)
 				{
-					((AddinModule)AddinModule.CurrentInstance).Settings.fixedSenderNewEmail = ((cMailprofile)Mailprofiles[0]).ToString();
+					AddinModule.CurrentInstance.Settings.fixedSenderNewEmail = ((cMailprofile)Mailprofiles[0]).ToString();
 				}
-				((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.Clear();
-				((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.AddRange(Mailprofiles);
-				((AddinModule)AddinModule.CurrentInstance).Settings.autoselect_signatures = this.cbSignatures.Checked;
+				AddinModule.CurrentInstance.Settings.Profiles.Clear();
+				AddinModule.CurrentInstance.Settings.Profiles.AddRange(Mailprofiles);
+				AddinModule.CurrentInstance.Settings.autoselect_signatures = this.cbSignatures.Checked;
 			}
 			catch {}
-			((AddinModule)AddinModule.CurrentInstance).Settings.SaveSettings();
+			AddinModule.CurrentInstance.Settings.SaveSettings();
 		}
 
 
@@ -228,7 +228,7 @@ namespace ChangeSender
 		{
 			this.bMoveup.Enabled = this.cbProfiles.SelectedIndex > 0;
 			this.bMovedown.Enabled = this.cbProfiles.SelectedIndex < this.cbProfiles.Items.Count - 1;
-			this.btnRemove.Enabled = this.cbProfiles.SelectedIndex > 0 && ((AddinModule)AddinModule.CurrentInstance).Settings.Admin_allowProfileEdit;
+			this.btnRemove.Enabled = this.cbProfiles.SelectedIndex > 0 && AddinModule.CurrentInstance.Settings.Admin_allowProfileEdit;
 		}
 
 		private void cbProfiles_DoubleClick(object sender, System.EventArgs e)
@@ -238,7 +238,7 @@ namespace ChangeSender
 			{
 				return;
 			}
-			((cMailprofile)Mailprofiles[selectedindex]).Edit(false,((AddinModule)AddinModule.CurrentInstance).Settings.Admin_allowProfileEdit,true,app);
+			((cMailprofile)Mailprofiles[selectedindex]).Edit(false,AddinModule.CurrentInstance.Settings.Admin_allowProfileEdit,true,app);
 			Fill_Listbox();
 			this.cbProfiles.Refresh();
 		}
@@ -266,7 +266,7 @@ namespace ChangeSender
 					break;
 			}
 
-			if (((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.Count == 0)
+			if (AddinModule.CurrentInstance.Settings.Profiles.Count == 0)
 			{
 				FormNeedCFG needconfig = new FormNeedCFG();
 				cChangeSenderAdminConfig adminconfig = new cChangeSenderAdminConfig();
@@ -274,15 +274,15 @@ namespace ChangeSender
 				needconfig.currentconfig = adminconfig;
 				if (needconfig.ShowDialog() == DialogResult.OK)
 				{
-					((AddinModule)AddinModule.CurrentInstance).Settings.Admin_allowProfileEdit = adminconfig.allowProfileEdit;
-					((AddinModule)AddinModule.CurrentInstance).Settings.Admin_default_email = adminconfig.default_email;
-					((AddinModule)AddinModule.CurrentInstance).Settings.Admin_fixedSender = adminconfig.fixedSender;
-					((AddinModule)AddinModule.CurrentInstance).Settings.Admin_fixedSenderNewEmail = adminconfig.fixedSenderNewEmail;
-					((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.Clear();
+					AddinModule.CurrentInstance.Settings.Admin_allowProfileEdit = adminconfig.allowProfileEdit;
+					AddinModule.CurrentInstance.Settings.Admin_default_email = adminconfig.default_email;
+					AddinModule.CurrentInstance.Settings.Admin_fixedSender = adminconfig.fixedSender;
+					AddinModule.CurrentInstance.Settings.Admin_fixedSenderNewEmail = adminconfig.fixedSenderNewEmail;
+					AddinModule.CurrentInstance.Settings.Profiles.Clear();
 					foreach (cMailprofile tr in adminconfig.Mailprofiles)
 					{
 						bool exists = false;
-						foreach (cMailprofile tr2 in ((AddinModule)AddinModule.CurrentInstance).Settings.Profiles)
+						foreach (cMailprofile tr2 in AddinModule.CurrentInstance.Settings.Profiles)
 						{
 							if (tr.emailaddress.ToLower()  == tr2.emailaddress.ToLower() )
 							{
@@ -292,25 +292,25 @@ namespace ChangeSender
 						}
 						if (!exists)
 						{
-							((AddinModule)AddinModule.CurrentInstance).Settings.Profiles.Add(tr);
+							AddinModule.CurrentInstance.Settings.Profiles.Add(tr);
 						}
 					}
-					((AddinModule)AddinModule.CurrentInstance).Settings.own_emailaddress = adminconfig.default_email;
+					AddinModule.CurrentInstance.Settings.own_emailaddress = adminconfig.default_email;
 					((AddinModule)AddinModule.CurrentInstance).Settings.Disable_Addin = ! ((AddinModule)AddinModule.CurrentInstance).License.Is_valid();
-					adminconfig.Export_to_Cfg(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + ((AddinModule)AddinModule.CurrentInstance).Settings.own_emailaddress.ToLower () + ".cfg");
+					adminconfig.Export_to_Cfg(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + AddinModule.CurrentInstance.Settings.own_emailaddress.ToLower () + ".cfg");
 				}
 				else
 				{
-					((AddinModule)AddinModule.CurrentInstance).Settings.Disable_Addin = true;
+					AddinModule.CurrentInstance.Settings.Disable_Addin = true;
 				}
 				
 			}
 
 			Mailprofiles = new System.Collections.ArrayList();
 			Mailprofiles.Clear();
-			Mailprofiles.AddRange(((AddinModule)AddinModule.CurrentInstance).Settings.Profiles);
+			Mailprofiles.AddRange(AddinModule.CurrentInstance.Settings.Profiles);
 			Fill_Listbox();
-			if (((AddinModule)AddinModule.CurrentInstance).Settings.fixedSender == "")
+			if (AddinModule.CurrentInstance.Settings.fixedSender == "")
 			{
 				this.rbAutoOrFixedAddress.Checked = true;
 				this.radioButton2.Checked = false;
@@ -326,7 +326,7 @@ namespace ChangeSender
 					cbFixedSender.SelectedIndex = 0;
 					for(int i = 0; i < cbFixedSender.Items.Count ; i++)
 					{
-						if (cbFixedSender.Items[i].ToString() == ((AddinModule)AddinModule.CurrentInstance).Settings.fixedSender)
+						if (cbFixedSender.Items[i].ToString() == AddinModule.CurrentInstance.Settings.fixedSender)
 						{
 							cbFixedSender.SelectedIndex = i;
 						}
@@ -339,7 +339,7 @@ namespace ChangeSender
 				cbFixedSenderNewEmail.SelectedIndex = 0;
 				for(int i = 0; i < cbFixedSenderNewEmail.Items.Count ; i++)
 				{
-					if (cbFixedSenderNewEmail.Items[i].ToString() == ((AddinModule)AddinModule.CurrentInstance).Settings.fixedSenderNewEmail)
+					if (cbFixedSenderNewEmail.Items[i].ToString() == AddinModule.CurrentInstance.Settings.fixedSenderNewEmail)
 					{
 						cbFixedSenderNewEmail.SelectedIndex = i;
 					}
@@ -352,7 +352,7 @@ namespace ChangeSender
 				cbProfiles.SetSelected(0, true);
 			}
 
-			if (((AddinModule)AddinModule.CurrentInstance).Settings.Disable_Addin)
+			if (AddinModule.CurrentInstance.Settings.Disable_Addin)
 			{
 				this.bEdit.Enabled = false;
 				this.bAdd.Enabled = false;
@@ -389,19 +389,19 @@ namespace ChangeSender
 					this.bMoveup.Enabled = true;
 					this.bMovedown.Enabled = true;
 					this.btnRemove.Enabled = true;
-					this.cbFixedSender.Enabled = ((AddinModule)AddinModule.CurrentInstance).Settings.fixedSender != "";
+					this.cbFixedSender.Enabled = AddinModule.CurrentInstance.Settings.fixedSender != "";
 					this.cbFixedSenderNewEmail.Enabled = true;
 					this.cbProfiles.Enabled = true;
 					this.rbAutoOrFixedAddress.Enabled = true;
 					this.radioButton2.Enabled = true;
 					this.bEdit.Enabled = true;
-					this.bAdd.Enabled = ((AddinModule)AddinModule.CurrentInstance).Settings.Admin_allowProfileEdit;
-					this.btnRemove.Enabled = this.cbProfiles.SelectedIndex > 0 && ((AddinModule)AddinModule.CurrentInstance).Settings.Admin_allowProfileEdit;
+					this.bAdd.Enabled = AddinModule.CurrentInstance.Settings.Admin_allowProfileEdit;
+					this.btnRemove.Enabled = this.cbProfiles.SelectedIndex > 0 && AddinModule.CurrentInstance.Settings.Admin_allowProfileEdit;
 				}
 
-			cbSignatures.Checked = ((AddinModule)AddinModule.CurrentInstance).Settings.autoselect_signatures;
+			cbSignatures.Checked = AddinModule.CurrentInstance.Settings.autoselect_signatures;
 
-			this.bDisableAddin.Checked = ((AddinModule)AddinModule.CurrentInstance).Settings.Hide_Addin;
+			this.bDisableAddin.Checked = AddinModule.CurrentInstance.Settings.Hide_Addin;
 		}
 		private void Fill_Listbox()
 		{
