@@ -4,10 +4,7 @@ using System.Windows.Forms;
 using Microsoft.Office.Core;
 using System;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Microsoft.CSharp.RuntimeBinder;
-using DynamicBinder = Microsoft.CSharp.RuntimeBinder.Binder;
 using AddinExpress.MSO;
 using AddinExpress.OL;
 
@@ -42,20 +39,17 @@ namespace ChangeSender
                 try
                 {
                     string LogPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                    ;
                     string logfile = LogPath + path;
                     string logfile2 = (logfile + ".old");
                     if (!System.IO.Directory.Exists(LogPath))
                     {
                         System.IO.Directory.CreateDirectory(LogPath);
                     }
-                    bool logMissing = !System.IO.File.Exists(logfile);
-                    if (logMissing)
+                    if (!System.IO.File.Exists(logfile))
                     {
                         System.IO.File.CreateText(logfile).Close();
                     }
-                    bool oldExists = System.IO.File.Exists(logfile2);
-                    if (oldExists)
+                    if (System.IO.File.Exists(logfile2))
                     {
                         System.IO.File.Delete(logfile2);
                     }
@@ -84,8 +78,7 @@ namespace ChangeSender
                                 // 1000, indexes 201..1199 are copied (999 lines), so after the new
                                 // entry the file holds exactly 1000. A file of 1000 lines or fewer
                                 // is copied whole.
-                                bool keepLine = lineIndex > lineCount - maxLines;
-                                if (keepLine)
+                                if (lineIndex > lineCount - maxLines)
                                 {
                                     streamWriter.WriteLine(text);
                                 }
@@ -131,8 +124,7 @@ namespace ChangeSender
 
         protected override void Dispose(bool disposing)
         {
-            bool disposeComponents = disposing && this.components != null;
-            if (disposeComponents)
+            if (disposing && this.components != null)
             {
                 this.components.Dispose();
             }
@@ -199,8 +191,7 @@ namespace ChangeSender
             string address = SendAs;
             // An empty sender means the message has no stored choice yet, so the configured
             // default for new mail is preselected instead.
-            bool noSender = SendAs == "";
-            if (noSender)
+            if (SendAs == "")
             {
                 address = ((ADXAddinModule.CurrentInstance as AddinModule).Settings.fixedSenderNewEmail);
 
@@ -210,14 +201,12 @@ namespace ChangeSender
             {
                 // A profile hidden from the options still appears when it is the message's current
                 // sender. This keeps an existing choice visible and selectable.
-                bool showProfile = mailprofile.display_in_options || address == mailprofile.emailaddress;
-                if (showProfile)
+                if (mailprofile.display_in_options || address == mailprofile.emailaddress)
                 {
                     // Add returns the index of the new item. That index is valid for the filtered
                     // list and can differ from the profile's position in Settings.Profiles.
                     int index = this.cbSendas.Items.Add(mailprofile.combined_string());
-                    bool isMatch = address == mailprofile.emailaddress;
-                    if (isMatch)
+                    if (address == mailprofile.emailaddress)
                     {
                         this.cbSendas.SelectedItem = this.cbSendas.Items[index];
                         this.log(" found: " + index.ToString());
@@ -226,8 +215,7 @@ namespace ChangeSender
             }
             // Falls back to the first visible entry when no profile matched. The reassignment of
             // SendAs below touches only the local parameter and is not seen by the caller.
-            bool nothingSelected = this.cbSendas.SelectedItem == null && cbSendas.Items.Count > 0;
-            if (nothingSelected)
+            if (this.cbSendas.SelectedItem == null && cbSendas.Items.Count > 0)
             {
                 this.cbSendas.SelectedItem = this.cbSendas.Items[0];
                 SendAs = ((ADXAddinModule.CurrentInstance as AddinModule).Settings.Profiles[0] as cMailprofile).emailaddress;
@@ -242,19 +230,16 @@ namespace ChangeSender
             // is opened to 42 only on that path.
             this.Height = 0;
             _Application outlookAppObj = base.OutlookAppObj as _Application;
-            bool noApp = outlookAppObj == null;
-            if (!noApp)
+            if (outlookAppObj != null)
             {
                 this.log("app not null");
                 AddinModule addinModule = (ADXAddinModule.CurrentInstance as AddinModule);
-                bool noAddin = addinModule == null;
-                if (!noAddin)
+                if (addinModule != null)
                 {
                     this.log("addin not null");
-                    bool noSettings = addinModule.Settings == null;
                     // Settings and licence are normally created elsewhere. When the pane loads
                     // first, they are built here with LoadSettings(true) before the licence check.
-                    if (noSettings)
+                    if (addinModule.Settings == null)
                     {
                         addinModule.Settings = new cSettings();
                         addinModule.Settings.LoadSettings(true);
@@ -277,8 +262,7 @@ namespace ChangeSender
                         addinModule.License = new Seldenix.Licensing("CHGSNDRA", addinModule.Settings);
                         addinModule.License.At_Program_Start();
                     }
-                    bool disable_Addin = addinModule.Settings.Disable_Addin;
-                    if (disable_Addin)
+                    if (addinModule.Settings.Disable_Addin)
                     {
                         this.cbSendas.Enabled = false;
                     }
@@ -296,22 +280,18 @@ namespace ChangeSender
                             Microsoft.Office.Interop.Outlook.Inspector inspector = outlookAppObj.ActiveInspector();
                             // Falls back to the first open inspector when none is active, for
                             // example while the compose window is still opening.
-                            bool noActive = inspector == null && outlookAppObj.Inspectors.Count > 0;
-                            if (noActive)
+                            if (inspector == null && outlookAppObj.Inspectors.Count > 0)
                             {
                                 inspector = outlookAppObj.Inspectors.Item(1);
                             }
-                            bool hasItem = inspector != null && inspector.CurrentItem != null;
-                            if (hasItem)
+                            if (inspector != null && inspector.CurrentItem != null)
                             {
-                                bool isMail = inspector.CurrentItem is MailItem;
-                                if (isMail)
+                                if (inspector.CurrentItem is MailItem)
                                 {
                                     MailItem mailItem = inspector.CurrentItem as MailItem;
                                     string sendAs = "";
                                     UserProperty userProperty = mailItem.UserProperties.Find("Send as", OlUserPropertyType.olText);
-                                    bool found = userProperty != null;
-                                    if (found)
+                                    if (userProperty != null)
                                     {
                                         sendAs = userProperty.Value.ToString();
                                     }
@@ -350,9 +330,8 @@ namespace ChangeSender
                 long WORDFILTERINHERITED = 4L;
                 string name = string.Format("[DispID={0}]", WORDFILTERBINARY);
                 // Suppress printing of UserProperties 
-                bool noProperties = message.UserProperties.Count == 0;
                 // The call is skipped when the message has no user properties.
-                if (!noProperties)
+                if (message.UserProperties.Count != 0)
                 {
                     type = userProperty.GetType();
                     object[] array;
@@ -373,8 +352,7 @@ namespace ChangeSender
         private void cbSendas_SelectedIndexChanged(object sender, EventArgs e)
         {
             _Application outlookAppObj = base.OutlookAppObj as _Application;
-            bool noSelection = outlookAppObj == null || this.cbSendas.SelectedItem == null;
-            if (noSelection)
+            if (outlookAppObj == null || this.cbSendas.SelectedItem == null)
             {
                 return;
             }
@@ -389,13 +367,11 @@ namespace ChangeSender
                 }
             }
             Microsoft.Office.Interop.Outlook.Inspector inspector = outlookAppObj.ActiveInspector();
-            bool noActive = inspector == null && outlookAppObj.Inspectors.Count > 0;
-            if (noActive)
+            if (inspector == null && outlookAppObj.Inspectors.Count > 0)
             {
                 inspector = outlookAppObj.Inspectors.Item(1);
             }
-            bool isMail = chosen != null && inspector != null && inspector.CurrentItem is MailItem;
-            if (isMail)
+            if (chosen != null && inspector != null && inspector.CurrentItem is MailItem)
             {
                 MailItem mailItem = inspector.CurrentItem as MailItem;
                 if (mailItem.UserProperties.Find("Send as", OlUserPropertyType.olText) == null)
@@ -405,8 +381,7 @@ namespace ChangeSender
                 mailItem.UserProperties.Item("Send as").Value = chosen.emailaddress;
                 SuppressUserPropertyPrinting(mailItem, mailItem.UserProperties.Item("Send as"));
                 this.log("send as " + chosen.emailaddress);
-                bool withSignature = addinModule.Settings.autoselect_signatures && chosen.signature != null && chosen.signature != "";
-                if (withSignature)
+                if (addinModule.Settings.autoselect_signatures && chosen.signature != null && chosen.signature != "")
                 {
                     this.InsertSignature_by_pressing_Word_buttons(chosen.signature, inspector);
                 }
@@ -417,8 +392,7 @@ namespace ChangeSender
         {
             // Only the upper bound is checked. A negative signum is passed through to
             // SelectedIndex.
-            bool inRange = signum < this.cbSendas.Items.Count;
-            if (inRange)
+            if (signum < this.cbSendas.Items.Count)
             {
                 this.cbSendas.SelectedIndex = signum;
             }
@@ -437,13 +411,11 @@ namespace ChangeSender
                     // 5608 is compared with the command bar control Id to pick the signature
                     // popup. After that popup has been searched, the loop stops even when no
                     // caption matched.
-                    bool isSignatureMenu = commandBarControl.Id == 5608;
-                    if (isSignatureMenu)
+                    if (commandBarControl.Id == 5608)
                     {
                         foreach (CommandBarButton commandBarButton in (commandBarControl as CommandBarPopup).Controls)
                         {
-                            bool matches = commandBarButton.Caption == name;
-                            if (matches)
+                            if (commandBarButton.Caption == name)
                             {
                                 this.log("inserting the signature via Word commands...");
                                 commandBarButton.Execute();
@@ -467,8 +439,7 @@ namespace ChangeSender
         private void SendAsProperties_Click(object sender, EventArgs e)
         {
             _Application outlookAppObj = base.OutlookAppObj as _Application;
-            bool noApp = outlookAppObj == null;
-            if (!noApp)
+            if (outlookAppObj != null)
             {
                 using (FormConfiguration formConfiguration = new FormConfiguration
                 {
@@ -478,16 +449,13 @@ namespace ChangeSender
                     formConfiguration.ShowDialog();
                 }
                 Microsoft.Office.Interop.Outlook.Inspector inspector = outlookAppObj.ActiveInspector();
-                bool noActive = inspector == null && outlookAppObj.Inspectors.Count > 0;
-                if (noActive)
+                if (inspector == null && outlookAppObj.Inspectors.Count > 0)
                 {
                     inspector = outlookAppObj.Inspectors.Item(1);
                 }
-                bool noInspector = inspector == null;
-                if (!noInspector)
+                if (inspector != null)
                 {
-                    bool disable_Addin = (ADXAddinModule.CurrentInstance as AddinModule).Settings.Disable_Addin;
-                    if (disable_Addin)
+                    if ((ADXAddinModule.CurrentInstance as AddinModule).Settings.Disable_Addin)
                     {
                         this.cbSendas.Enabled = false;
                     }
@@ -500,17 +468,14 @@ namespace ChangeSender
                         }
                         else
                         {
-                            bool hasItem = inspector.CurrentItem != null;
-                            if (hasItem)
+                            if (inspector.CurrentItem != null)
                             {
-                                bool isMail = inspector.CurrentItem is MailItem;
-                                if (isMail)
+                                if (inspector.CurrentItem is MailItem)
                                 {
                                     MailItem mailItem = inspector.CurrentItem as MailItem;
                                     string mail_from = "";
                                     UserProperty userProperty = mailItem.UserProperties.Find("Send as", OlUserPropertyType.olText);
-                                    bool found = userProperty != null;
-                                    if (found)
+                                    if (userProperty != null)
                                     {
                                         mail_from = userProperty.Value.ToString();
                                     }
@@ -522,8 +487,7 @@ namespace ChangeSender
                                     // property first when it is missing.
                                     this.Fill_Listbox(mail_from);
                                     userProperty = mailItem.UserProperties.Find("Send as", OlUserPropertyType.olText);
-                                    bool missing = userProperty == null;
-                                    if (missing)
+                                    if (userProperty == null)
                                     {
                                         mailItem.UserProperties.Add("Send as", OlUserPropertyType.olText, true, OlUserPropertyType.olText);
                                     }
