@@ -98,17 +98,17 @@ namespace ChangeSender
             }
             else
             {
-                string[] array = Signature_Utilities.SignatureList();
+                string[] signatures = Signature_Utilities.SignatureList();
                 // A null list disables both signature controls, so OK then keeps the profile's
                 // signature.
-                if (array == null)
+                if (signatures == null)
                 {
                     this.cbSignatures.Enabled = false;
                     this.cbDoChangeSignature.Enabled = false;
                 }
                 else
                 {
-                    this.cbSignatures.Items.AddRange(array);
+                    this.cbSignatures.Items.AddRange(signatures);
                     // An empty signature string means the profile does not change the signature.
                     this.cbDoChangeSignature.Checked = (this.profile.signature != "");
                     this.cbSignatures.Enabled = this.cbDoChangeSignature.Checked;
@@ -177,15 +177,15 @@ namespace ChangeSender
 
         private void btnSentFolder_Click(object sender, EventArgs e)
         {
-            Outlook.MAPIFolder mAPIFolder = this.OutlookApp.Session.PickFolder();
+            Outlook.MAPIFolder folder = this.OutlookApp.Session.PickFolder();
             // PickFolder returns null when the user cancels, so the earlier choice stays in place.
-            if (mAPIFolder != null)
+            if (folder != null)
             {
                 // The entry ID together with the store ID is what locates the folder later, since
                 // an entry ID alone does not name its store.
-                this.sent_items_folder_ID = mAPIFolder.EntryID;
-                this.sent_items_folder_store_ID = mAPIFolder.StoreID;
-                this.tbSentFolderName.Text = mAPIFolder.Name;
+                this.sent_items_folder_ID = folder.EntryID;
+                this.sent_items_folder_store_ID = folder.StoreID;
+                this.tbSentFolderName.Text = folder.Name;
             }
         }
 
