@@ -401,7 +401,7 @@ namespace ChangeSender
                     up = mi.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText);
                     if (up == null)
                     {
-                        var upx = mi.UserProperties.Add("Send as", Outlook.OlUserPropertyType.olText, true, Outlook.OlUserPropertyType.olText);
+                        mi.UserProperties.Add("Send as", Outlook.OlUserPropertyType.olText, true, Outlook.OlUserPropertyType.olText);
                     }
                     mi.UserProperties.Item("Send as").Value = rsa;
                 }
