@@ -200,7 +200,7 @@ namespace symeDor
         }
         public string tostring()
         {
-            return (string)Value;
+            return Value;
         }
         public DateTime toDateTime()
         {
