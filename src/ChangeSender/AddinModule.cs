@@ -307,7 +307,7 @@ namespace ChangeSender
         /// Property-set GUID under which SetHeader registers the named property that carries the
         /// header.
         /// </summary>
-        private string magicGUID = "{00020386-0000-0000-C000-000000000046}";
+        private string PS_INTERNET_HEADERS = "{00020386-0000-0000-C000-000000000046}";
 
         public Outlook._Application OutlookApp
         {
@@ -443,7 +443,7 @@ namespace ChangeSender
                 Outlook.UserProperty upsas = mi1.UserProperties.Find("Send as", Outlook.OlUserPropertyType.olText);
                 if (upsas != null)
                 {
-                    string concatenated_A_B_C_D_E_string = "";
+                    string combined_string = "";
                     string emailaddress = upsas.Value.ToString();
                     string sent_items_folder_ID = "";
                     string sent_items_folder_store_ID = "";
@@ -457,7 +457,7 @@ namespace ChangeSender
                             // no match the headers are still written, with an empty string.
                             if (o.emailaddress == emailaddress)
                             {
-                                concatenated_A_B_C_D_E_string = o.combined_string();
+                                combined_string = o.combined_string();
                                 sent_items_folder_ID = o.sent_items_folder_ID;
                                 sent_items_folder_store_ID = o.sent_items_folder_store_ID;
                                 break;
@@ -467,16 +467,16 @@ namespace ChangeSender
                         // Add is called only when Find returns null, so repeated sends do not
                         // create duplicate "Sent as" properties.
                         if (mi1.UserProperties.Find("Sent as", Outlook.OlUserPropertyType.olText) == null) mi1.UserProperties.Add("Sent as", Outlook.OlUserPropertyType.olText, true, Outlook.OlUserPropertyType.olText);
-                        mi1.UserProperties.Item("Sent as").Value = concatenated_A_B_C_D_E_string;
+                        mi1.UserProperties.Item("Sent as").Value = combined_string;
 
                         // Written through raw MAPI on the underlying message, because the object
                         // model has no call for arbitrary internet headers.
-                        SetHeader(mi1.MAPIOBJECT, "X-ChangeSender", concatenated_A_B_C_D_E_string);
-                        SetHeader(mi1.MAPIOBJECT, "X-Sender", concatenated_A_B_C_D_E_string);
+                        SetHeader(mi1.MAPIOBJECT, "X-ChangeSender", combined_string);
+                        SetHeader(mi1.MAPIOBJECT, "X-Sender", combined_string);
                         // Assigns the subject back through the object model after the raw MAPI
                         // writes, so the item is touched again before it leaves.
                         mi1.Subject = mi1.Subject;
-                        log("xchangesender " + concatenated_A_B_C_D_E_string);
+                        log("xchangesender " + combined_string);
                     }
                 }
                 else
@@ -498,9 +498,9 @@ namespace ChangeSender
         }
 
         /// <summary>
-        /// Writes headerName as a named string property under magicGUID, then saves the message.
-        /// Every failure is logged and swallowed, so a failed header write never stops a send. Null
-        /// arguments return early with a log line.
+        /// Writes headerName as a named string property under PS_INTERNET_HEADERS, then saves the
+        /// message. Every failure is logged and swallowed, so a failed header write never stops a
+        /// send. Null arguments return early with a log line.
         /// </summary>
         private void SetHeader(Object itemObj, string headerName, string _value)
         {
@@ -527,10 +527,10 @@ namespace ChangeSender
                     MAPINAMEID mapiname = new MAPINAMEID();
                     try
                     {
-                        System.Guid magicGuid = new System.Guid(magicGUID);
+                        System.Guid propertySet = new System.Guid(PS_INTERNET_HEADERS);
                         propertyNameBuffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(MAPINAMEID)));
-                        guid = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(magicGuid));
-                        System.Runtime.InteropServices.Marshal.StructureToPtr(magicGuid, guid, false);
+                        guid = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(propertySet));
+                        System.Runtime.InteropServices.Marshal.StructureToPtr(propertySet, guid, false);
                         mapiname.lpguid = guid;
                         // Kind 1 marks the MAPINAMEID as named by string (lpwstrName) rather than
                         // by numeric id.
@@ -775,7 +775,7 @@ namespace ChangeSender
                 {
                     Outlook.MAPIFolder folder = ((Outlook.Explorer)explorer).CurrentFolder;
                     Outlook.MAPIFolder outbox = OutlookApp.GetNamespace("MAPI").GetDefaultFolder(Outlook.OlDefaultFolders.olFolderOutbox);
-                    if (folder.EntryID == outbox.EntryID) {; return; }
+                    if (folder.EntryID == outbox.EntryID) { return; }
 
                     Outlook.Explorer ExplorerObject = (Outlook.Explorer)explorer;
                     Outlook.Selection collection = ExplorerObject.Selection;
