@@ -230,13 +230,13 @@ namespace ChangeSender {
 
         #region Disable this AddIn (Default for standard version)
         // activated via config-page: just put "DisableAddInForNewUsers.cfg" to the AddIn-Folder
-        string[] DisableFilename = new string[] { Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath) + @"\" + cSettings.EnableDisableFilename };
+        string DisableFilename = Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().CodeBase).LocalPath) + @"\" + cSettings.EnableDisableFilename;
         string _prefix = "file:\\";
-        if (DisableFilename[0].IndexOf(_prefix) == 0) {
-          DisableFilename[0] = DisableFilename[0].Substring(_prefix.Length);
+        if (DisableFilename.IndexOf(_prefix) == 0) {
+          DisableFilename = DisableFilename.Substring(_prefix.Length);
         }
 
-        this.Hide_Addin = cfile.GetValue("config", "Hide_Addin", File.Exists(DisableFilename[0]));
+        this.Hide_Addin = cfile.GetValue("config", "Hide_Addin", File.Exists(DisableFilename));
         #endregion
         string vcode = cfile.GetValue("config", "validationcode", "");
         Base26Calculations.Base26 act =
