@@ -227,7 +227,7 @@ namespace ChangeSender
             this.adxRibbonButtonAbout.Id = "adxRibbonButton_6da71b0f482b47658d6438ccefdfcc0f";
             this.adxRibbonButtonAbout.ImageTransparentColor = System.Drawing.Color.Transparent;
             this.adxRibbonButtonAbout.Ribbons = AddinExpress.MSO.ADXRibbons.msrOutlookMailRead | AddinExpress.MSO.ADXRibbons.msrOutlookMailCompose | AddinExpress.MSO.ADXRibbons.msrOutlookExplorer;
-            this.adxRibbonButtonAbout.OnClick += new AddinExpress.MSO.ADXRibbonOnAction_EventHandler(this.adxRibbonButtonAbout_OnClick_1);
+            this.adxRibbonButtonAbout.OnClick += new AddinExpress.MSO.ADXRibbonOnAction_EventHandler(this.adxRibbonButtonAbout_OnClick);
 
             // 
             // AddinModule
@@ -1103,7 +1103,7 @@ namespace ChangeSender
             f.ShowDialog();
         }
 
-        private void adxRibbonButtonAbout_OnClick_1(object sender, AddinExpress.MSO.IRibbonControl control, bool pressed)
+        private void adxRibbonButtonAbout_OnClick(object sender, AddinExpress.MSO.IRibbonControl control, bool pressed)
         {
             AboutBox f1 = new AboutBox();
             f1.ShowDialog();
